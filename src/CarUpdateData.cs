@@ -1,0 +1,6 @@
+public class CarUpdateData
+{
+    public float[][,] updateData;
+    public int[][] updatePrices;
+
+}

@@ -1,0 +1,9 @@
+namespace DentedPixel{
+/// <summary>
+/// Empty type with no members or behaviour.
+/// </summary>
+public class LeanDummy	{
+
+}
+
+}

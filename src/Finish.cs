@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class Finish : MonoBehaviour
+{
+    bool isFinished = false;
+
+    void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (collision.gameObject.layer == 8 && !isFinished)
+        {
+            isFinished = true;
+            LevelController.Instance.SectionFinished();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class HangingZombieTrigger : MonoBehaviour
+{
+    public HangingZombie hangingZombie;
+
+    void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (collision.gameObject.layer == 8)
+        {
+            hangingZombie.ApplyRagdoll();
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SDKScript : MonoBehaviour
+{
+    public Transform tips;
+    public AudioClip[] audioClips;
+    public Slider sourceslider;
+    static bool isHave = false;
+    private void Awake()
+    {
+
+        if (isHave == false)
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+
+        SDKController.instance.Init();
+
+        if (tips != null)
+        {
+            SDKController.instance.tips = tips;
+        }
+    }
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        SDKController.instance.ShowSplash();
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        SDKController.instance.ExitGame();
+    }
+
+    public void SoundChange()
+    {
+
+    }
+}
