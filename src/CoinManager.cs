@@ -42,6 +42,7 @@ public class CoinManager : MonoBehaviour
         {
             coins = PlayerPrefs.GetInt("coins");
         }
+        coinDoubler = PlayerPrefs.GetInt("coinDoubler", coinDoubler);
     }
 
     public static void SaveCoins()

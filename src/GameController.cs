@@ -36,6 +36,7 @@ public class GameController : MonoBehaviour
             if (PlayerPrefs.HasKey("playerMoney"))
             {
                 CoinManager.coins = PlayerPrefs.GetInt("playerMoney");
+                CoinManager.SaveCoins();
             }
             if (PlayerPrefs.HasKey("turboTutorial"))
             {

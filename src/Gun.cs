@@ -28,6 +28,7 @@ public class Gun : MonoBehaviour
         AnimateMuzzleFlash();
 
         Zombie zombie = collision.GetComponent<Zombie>();
+        if (zombie != null) zombie.HitZombie();
     }
     
 

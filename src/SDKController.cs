@@ -79,7 +79,7 @@ public class SDKController
     public void ShowVideo(System.Action successcall = null, System.Action defeatedcall = null,System.Action finalcall=null)
     {
         ASCSDKInterface.Instance.OnVideoCallBack = (CallBackStatus status) => {
-            if (status == CallBackStatus.Success)
+            if (status == CallBackStatus.SUCCEED)
             {
                 if (successcall != null)
                 {

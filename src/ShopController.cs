@@ -353,6 +353,7 @@ public class ShopController : MonoBehaviour {
         SDKController.instance.ShowVideoByTimes("cashDoublerBtnText", maxCounts[3],() => {
             // Stores the multiplier and sets the static flag the doubler button reads.
             PlayerPrefs.SetInt("coinDoubler", 2);
+            CoinManager.coinDoubler = 2;
             UnityIAP.cashDoublerPurchased = true;
             GameObject.FindGameObjectWithTag("ShopController").GetComponent<ShopController>().SetCashDoublerButton();
         },() => { Debug.Log("播放视频失败");},()=>SetTextValue(), false);

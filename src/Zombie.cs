@@ -55,6 +55,7 @@ public abstract class Zombie : MonoBehaviour
             // collider disabling run once per zombie.
             if (collision.contacts[0].collider.gameObject.layer == 8 && !isZombieDead)
             {
+                HitZombie();
                 isZombieDead = true;
 
                 // Covers this object and its children, so the zombie stops colliding with
@@ -92,5 +93,6 @@ public abstract class Zombie : MonoBehaviour
 
     public void KillZombie()
     {
+        LevelController.Instance.levelMusicController.PlayZombieDeathSound();
     }
 }

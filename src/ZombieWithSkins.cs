@@ -185,7 +185,7 @@ public class ZombieWithSkins : Zombie
         canMove = false;
 
         state.SetAnimation(0, animationName, true);
-        state.TimeScale = walkAnimationSpeed;
+        state.TimeScale = runAnimationSpeed;
 
         while (_rigidbody2D != null)
         {
