@@ -130,6 +130,7 @@ public static class MenuScenes
         menu.finishX = Obj("finishX", menu.mapElements.transform, 13, 0);
         menu.mapRoadLR = Add<LineRenderer>("mapRoad", menu.mapElements.transform);
         menu.animatedRoadLR = Add<LineRenderer>("animatedRoad", menu.mapElements.transform);
+        menu.animatedRoadLR.positionCount = 2;
         menu.animatedRoadLR.material.mainTextureScale = new Vector2(5, 1);
         menu.mapGarageBtn = Button("mapGarageBtn", menu.mapElements.transform, menu.MapOut);
         menu.mapActualPositionText = Add<TextMeshPro>("mapActualPositionText", menu.mapElements.transform);

@@ -156,7 +156,7 @@ namespace UnityEngine
                 if (go.transform.parent == null && !go.keepOnLoad && !go.isPrefab) DestroyObject(go);
             foreach (GameObject go in objects.Where(g => g.isPrefab).ToArray()) DestroyObject(go);
             activeScene = index;
-            output("[scene] " + scenes[index].name);
+            Debug.Log("[scene] " + scenes[index].name);
             int first = objects.Count;
             building = true;
             try

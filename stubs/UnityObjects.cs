@@ -396,6 +396,7 @@ namespace UnityEngine
         {
             var map = new Dictionary<Object, Object>();
             GameObject clone = CopyTree(source, parent, map);
+            clone.name += "(Clone)";
             foreach (Object o in map.Values)
                 if (o is Component c && !(c is Transform)) Remap(c, map);
             return clone;
@@ -403,7 +404,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source.name + (parent == null && source.transform.parent == null ? "(Clone)" : ""))
+            var go = new GameObject(source.name)
             {
                 tag = source.tag, layer = source.layer, activeSelfValue = source.activeSelfValue
             };
