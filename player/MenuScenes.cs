@@ -185,6 +185,21 @@ public static class MenuScenes
         texts.stageText = menu.stageText = Add<TextMeshProUGUI>("stageText", ui, 0, 450);
         menu.menuTextController = texts;
         Fill(first);
+        Into(menu.settingsWindow, menu, "gameNameText", "versionText", "languageImg", "musicDisGO", "soundDisGO");
+        Into(menu.settingsWindow, texts, "settingsHeaderText");
+        Into(menu.quitWindow, texts, "quitHeaderText", "quitQuestionText", "quitYesButtonText", "quitNoButtonText");
+        Into(menu.rateUsWindow, texts, "rateUsHeaderText", "rateUsLikeItText", "rateUsGiveUs5Text", "rateUsButtonText");
+        Into(menu.gameFinishedWindow, texts, "endGameText");
+        Into(menu.upgradeInfoWindow, menu, "upgradeWindowHeaderText", "upgradeWindowInfoText");
+        Into(menu.shopWindow, shop, "claimWindowText", "walletOfCashWindowText", "bagOfCashWindowText", "loadOfCashWindowText", "dailyBonusBg");
+        Into(menu.shopWindow, texts, "shopWindow1HeaderText", "shopWindow2HeaderText", "shopWindow3HeaderText", "shopWindow4HeaderText",
+            "shopWindow5HeaderText", "shopWindow5Text", "shopWindowHeaderText");
+        Into(shop.welcomeOfferWindow, shop, "welcomeOfferButtonText", "welcomeOfferCoinsText", "welcomeOfferTimerText");
+        Into(shop.welcomeOfferWindow, texts, "welcomeOfferText");
+        Into(menu.playButton, texts, "playText");
+        Into(menu.mapButton, texts, "mapText");
+        Into(menu.mapGarageBtn, texts, "mapGarageText");
+        Into(menu.adButtonGO.transform, texts, "adText");
     }
 
     static RectTransform Window(string name, Transform parent)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -88,7 +89,7 @@ public class Player
     public string Show()
     {
         var text = new StringBuilder("scene " + SceneManagerName() + "\n");
-        foreach (GameObject go in EngineHost.Objects.Where(g => g.activeInHierarchy))
+        foreach (GameObject go in EngineHost.Objects.Where(g => g.transform.parent == null).SelectMany(Tree).Where(g => g.activeInHierarchy))
         {
             var graphic = go.GetComponent<Graphic>();
             var button = go.GetComponent<Button>();
@@ -105,6 +106,9 @@ public class Player
         }
         return text.ToString();
     }
+
+    static IEnumerable<GameObject> Tree(GameObject go) =>
+        new[] { go }.Concat(go.transform.Cast<Transform>().SelectMany(child => Tree(child.gameObject)));
 
     static string SceneManagerName() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 }

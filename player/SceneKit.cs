@@ -51,6 +51,16 @@ public static class SceneKit
         return pedal;
     }
 
+    // Puts the named fields' objects of an owner into a window, where the editor would have laid them out.
+    public static void Into(Component window, object owner, params string[] fields)
+    {
+        foreach (string field in fields)
+        {
+            object part = owner.GetType().GetField(field).GetValue(owner);
+            (part as GameObject ?? ((Component)part).gameObject).transform.SetParent(window.transform, false);
+        }
+    }
+
     public static T[] Many<T>(int count, Func<int, T> make) => Enumerable.Range(0, count).Select(make).ToArray();
 
     public static Sprite[] Sprites(string name, int count) => Many(count, i => new Sprite(name + i));

@@ -80,6 +80,13 @@ public static class StageScene
         barrel.layer = 11;
         Add<Circular>("circular", null, 200, 5);
         Fill(first);
+        var texts = Object.FindObjectOfType<LevelTextController>();
+        Into(ui.resultScreenWindow, ui, typeof(LevelUIController).GetFields().Select(f => f.Name)
+            .Where(n => n.StartsWith("resScrn_") && n.EndsWith("Text") && n != "resScrn_garageButtonText" && n != "resScrn_adRewardText").ToArray());
+        Into(ui.resultScreenWindow, texts, "distanceText", "zombieHitsText", "averageSpeedText", "totalCoinsText", "adText");
+        Into(ui.pauseWindow, texts, "pauseText", "resumeText", "restartText", "garageText");
+        Into(ui.pauseWindow, ui, "soundOffIcon", "musicOffIcon");
+        Into(ui.turboTutorialWindow, texts, "turboWindow1Text", "turboWindow2Text", "turboWindow3Text");
     }
 
     static GameObject Trigger(string name, float x, float height)

@@ -240,8 +240,6 @@ namespace UnityEngine
         }
 
         public static void print(object message) => Debug.Log(message);
-
-        internal override void OnCloned() { }
     }
 
     public class YieldInstruction { }

@@ -43,7 +43,7 @@ public class StageJobTests
         Assert.Equal(((int)Table(3, 0, 2)).ToString(), game.Text("bulletCounterText"));
         var music = LevelController.Instance.levelMusicController.musicSource;
         Assert.True(music.isPlaying && music.clip.name == "gpLoop1");
-        Assert.Equal(TextManager.pauseText, game.Text("pauseText"));
+        Assert.Equal(TextManager.pauseText, UnityEngine.Object.FindObjectOfType<LevelTextController>().pauseText.text);
         Assert.Equal(car.transform.position.x + 5, Camera.main.transform.position.x, 0);
         var ui = LevelController.Instance.levelUIController;
         Assert.Equal(ui.distanceBarTents[0].anchoredPosition.x / 2, ui.bestDistanceMarker.anchoredPosition.x, 1);
