@@ -83,8 +83,10 @@ public class StageJobTests
         car.transform.position = new Vector3(50, 0, 0);
         game.Do("press gas");
         WaitUntil(game, () => game.Active("crate0(Clone)") || game.Active("crate1(Clone)") || game.Active("crate2(Clone)"), 2);
-        Obstacle crate = UnityEngine.Object.FindObjectOfType<Obstacle>();
-        Assert.Equal(75, crate.transform.position.x, 1);
+        Obstacle[] crates = EngineHost.Objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Obstacle>())
+            .Where(o => o != null).OrderBy(o => o.transform.position.x).ToArray();
+        Assert.Equal(new[] { 75f, 76.2f }, crates.Select(c => (float)Math.Round(c.transform.position.x, 1)));
+        Obstacle crate = crates[0];
         WaitUntil(game, () => crate.obstacleParts[0].gameObject.activeInHierarchy, 3);
         Assert.False(crate.spriteRenderer.enabled);
         game.Wait(0.6f);
