@@ -215,7 +215,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write(message?.ToString());
-        public static void LogWarning(object message) => Write("[warning] " + message);
         public static void LogError(object message) => Write("[error] " + message);
 
         public static void LogException(Exception exception)
@@ -275,7 +274,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void Save()
@@ -394,12 +392,7 @@ namespace UnityEngine.SceneManagement
         public string name;
     }
 
-    public class AsyncOperation
-    {
-        public bool allowSceneActivation = true;
-        public bool isDone => EngineHost.pendingScene < 0;
-        public float progress => isDone ? 1f : 0.9f;
-    }
+    public class AsyncOperation { }
 
     public static class SceneManager
     {

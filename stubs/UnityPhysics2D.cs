@@ -87,23 +87,19 @@ namespace UnityEngine
     public class WheelJoint2D : Behaviour
     {
         public bool useMotor = true;
-        public Rigidbody2D connectedBody;
     }
 
     public class ContactPoint2D
     {
-        public Collider2D collider, otherCollider;
-        public Vector2 point;
+        public Collider2D collider;
     }
 
     public class Collision2D
     {
-        public Collider2D collider, otherCollider;
-        public Rigidbody2D rigidbody;
+        public Collider2D collider;
         public Vector2 relativeVelocity;
         public ContactPoint2D[] contacts;
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct RaycastHit2D
@@ -112,7 +108,6 @@ namespace UnityEngine
         public Vector2 point;
         public float distance;
         public Transform transform => collider?.transform;
-        public Rigidbody2D rigidbody => collider?.attachedRigidbody;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
@@ -132,8 +127,6 @@ namespace UnityEngine
             if (ignore) { ignoredLayers.Add((layer1, layer2)); ignoredLayers.Add((layer2, layer1)); }
             else { ignoredLayers.Remove((layer1, layer2)); ignoredLayers.Remove((layer2, layer1)); }
         }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignoredLayers.Contains((layer1, layer2));
 
         static IEnumerable<Collider2D> Colliders() => EngineHost.objects.ToArray().Where(g => g.activeInHierarchy)
             .SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabledValue && !c.destroyed);
@@ -187,16 +180,13 @@ namespace UnityEngine
                 return;
             }
             Vector2 va = ra == null ? Vector2.zero : ra.velocity, vb = rb == null ? Vector2.zero : rb.velocity;
-            Vector2 point = (Vector2)(a.bounds.center + b.bounds.center) / 2;
             Send(a, ra, "OnCollisionEnter2D", new Collision2D
             {
-                collider = b, otherCollider = a, rigidbody = rb, relativeVelocity = vb - va,
-                contacts = new[] { new ContactPoint2D { collider = b, otherCollider = a, point = point } }
+                collider = b, relativeVelocity = vb - va, contacts = new[] { new ContactPoint2D { collider = b } }
             });
             Send(b, rb, "OnCollisionEnter2D", new Collision2D
             {
-                collider = a, otherCollider = b, rigidbody = ra, relativeVelocity = va - vb,
-                contacts = new[] { new ContactPoint2D { collider = a, otherCollider = b, point = point } }
+                collider = a, relativeVelocity = va - vb, contacts = new[] { new ContactPoint2D { collider = a } }
             });
         }
 
