@@ -146,9 +146,6 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag) =>
             EngineHost.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-
-        public static GameObject Find(string name) =>
-            EngineHost.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
     }
 
     public class Component : Object
