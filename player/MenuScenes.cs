@@ -106,6 +106,7 @@ public static class MenuScenes
         menu.rateUsWindow = Window("rateUsWindow", ui);
         Button("rateButton", menu.rateUsWindow, menu.RateUs);
         menu.gameFinishedWindow = Window("gameFinishedWindow", ui);
+        menu.gameFinishedWindow.anchoredPosition = Vector2.zero;
         Button("gameFinishedCloseButton", menu.gameFinishedWindow, menu.CloseActualWindow);
         menu.windowFader = Fader("windowFader", ui, 0, false);
         menu.menuFader = Fader("menuFader", ui, 0, false);
@@ -177,6 +178,7 @@ public static class MenuScenes
         shop.welcomeOfferCoins = 50000;
         shop.bgSprites = Sprites("dailyBonusBg", 2);
         shop.purchasedColor = Color.green;
+        shop.buttonColor = Color.white;
         texts.shopController = shop;
         texts.claimButtonText = shop.claimBtnText;
         texts.cashDoublerBtnText = shop.cashDoublerBtnText;
@@ -231,6 +233,8 @@ public static class MenuScenes
         car.gun = Inactive(Add<Image>("gun", car.transform)).GetComponent<RectTransform>();
         car.lockImg = Add<Image>("lock", car.transform);
         car.sheetImg = Add<Image>("sheet", car.transform);
+        car.lockImg.gameObject.SetActive(onMap);
+        car.sheetImg.gameObject.SetActive(onMap);
         return car;
     }
 }

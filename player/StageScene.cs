@@ -85,7 +85,6 @@ public static class StageScene
             .Where(n => n.StartsWith("resScrn_") && n.EndsWith("Text") && n != "resScrn_garageButtonText" && n != "resScrn_adRewardText").ToArray());
         Into(ui.resultScreenWindow, texts, "distanceText", "zombieHitsText", "averageSpeedText", "totalCoinsText", "adText");
         Into(ui.pauseWindow, texts, "pauseText", "resumeText", "restartText", "garageText");
-        Into(ui.pauseWindow, ui, "soundOffIcon", "musicOffIcon");
         Into(ui.turboTutorialWindow, texts, "turboWindow1Text", "turboWindow2Text", "turboWindow3Text");
     }
 
@@ -226,11 +225,15 @@ public static class StageScene
         ui.resultScreenSkipGO = Button("skipButton", result, ui.SkipResultScreenAnimation).gameObject;
         ui.resScrn_garageButton = Button("resultGarageButton", result, ui.BackToGarageFromResultScreen);
         ui.resScrn_garageButtonText = Add<TextMeshProUGUI>("resultGarageButtonText", ui.resScrn_garageButton.transform);
+        ui.resScrn_garageButton.interactable = false;
+        ui.resScrn_garageButtonText.color = new Color(1, 1, 1, .5f);
         ui.resScrn_distanceBar = Add<Image>("resultDistanceBar", result);
         ui.resScrn_distanceBar.rectTransform.sizeDelta = new Vector2(600, 20);
         ui.resScrn_adGO = Obj("resultAd", result);
         ui.resScrn_adButton = Button("resultAdButton", ui.resScrn_adGO.transform, ui.OnAdsButtonClick);
         ui.resScrn_adButtonCG = ui.resScrn_adButton.gameObject.AddComponent<CanvasGroup>();
+        ui.resScrn_adButton.interactable = false;
+        ui.resScrn_adButtonCG.alpha = .5f;
         ui.resScrn_adRewardText = Add<TextMeshProUGUI>("resultAdRewardText", ui.resScrn_adButton.transform);
         ui.resScrn_coinAnimParent = Obj("coinAnimations", result).transform;
         ui.animationCoinGO = EngineHost.MakePrefab(Inactive(Add<Image>("coin")));
@@ -248,6 +251,8 @@ public static class StageScene
         ui.musicButtonBg = Button("musicButton", pause, ui.MusicButtonPressed).GetComponent<Image>();
         ui.soundButtonBg = Button("soundButton", pause, ui.SoundButtonPressed).GetComponent<Image>();
         ui.btnBgs = Sprites("buttonBg", 2);
+        ui.musicOffIcon = Add<Image>("musicOffIcon", pause).gameObject;
+        ui.soundOffIcon = Add<Image>("soundOffIcon", pause).gameObject;
         ui.turboTutorialWindow = Window("turboTutorialWindow", t);
         Button("tutorialCloseButton", ui.turboTutorialWindow, ui.CloseTutorialWindow);
         return ui;
