@@ -120,6 +120,7 @@ public class BigZombie : Zombie
     public void StopAnimation() {
         isZombieDead = true;
         StopCoroutine(moveZombie);
+        StopCoroutine(runZombie);
         Destroy(_rigidbody2D);
     }
 

@@ -235,7 +235,7 @@ public class CarController : MonoBehaviour
         if (isGrounded == false && isTurboEnabled == false && torqueDirection == 0)
         {
             Vector3 temp = Vector3.Project(Vector3.Cross(Quaternion.AngleAxis(_rigidbody2D.angularVelocity * 57.29578f * 0.025f, Vector3.forward) * this.transform.up, Vector3.up), this.transform.forward);
-            _rigidbody2D.AddTorque(temp.z * 350 * Mathf.Sin(transform.localRotation.eulerAngles.z));
+            _rigidbody2D.AddTorque(temp.z * 350 * Mathf.Sin(transform.localRotation.eulerAngles.z * Mathf.Deg2Rad));
         }
     }
     private IEnumerator SlowChecker()
@@ -346,7 +346,7 @@ public class CarController : MonoBehaviour
         fuelAmount = maxFuelAmount;
 
         int armorPiecesLevel = GameData.GetCarUpgradeLevel(carID, 5);
-        LevelController.obstacleWeightsCoef = (int)carUpdate.updateData[5][0, armorPiecesLevel];
+        LevelController.obstacleWeightsCoef = carUpdate.updateData[5][0, armorPiecesLevel];
 
         int frameLevel = GameData.GetCarUpgradeLevel(carID, 7);
         maxSpeed = carUpdate.updateData[7][0, frameLevel];

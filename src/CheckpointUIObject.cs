@@ -35,6 +35,6 @@ public class CheckpointUIObject : MonoBehaviour
 
 	public void AnimateCheckPoint(float delay)
 	{
-		LeanTween.value(gameObject, checkpointImage.color, checkpointColor, 0.4f);
+		LeanTween.value(gameObject, checkpointImage.color, checkpointColor, 0.4f).setOnUpdate((Color color) => checkpointImage.color = color).setDelay(delay);
 	}
 }

@@ -35,7 +35,7 @@ public class LevelController : MonoBehaviour {
     public static int mostZombiesHit;
     public static int zombieCoins;
     public static bool isGameover;
-    public static int obstacleWeightsCoef;
+    public static float obstacleWeightsCoef;
     public static int carIndex;
 
     private float time;

@@ -135,7 +135,7 @@ public class LevelUIController : MonoBehaviour {
     }
 
     private void OnApplicationFocus (bool focus) {
-        if (resultScreenWindow.gameObject.activeInHierarchy == false) {
+        if (!focus && resultScreenWindow.gameObject.activeInHierarchy == false) {
             CallPauseMenu();
         }
     }
@@ -458,7 +458,7 @@ public class LevelUIController : MonoBehaviour {
 
         distanceDiff = LevelController.distance - LevelController.bestDistance;
         zombiesHitDiff = LevelController.zombiesHit - LevelController.mostZombiesHit;
-        avgSpeedDiff = LevelController.averageSpeed - LevelController.bestAverageSpeed;
+        avgSpeedDiff = (LevelController.averageSpeed - LevelController.bestAverageSpeed) * 2.2f;
 
         if (distanceDiff < 0) {
             resScrn_distanceDiffText.color = negativeColor;
@@ -558,6 +558,7 @@ public class LevelUIController : MonoBehaviour {
 
             resScrn_adButtonCG.alpha = 1f;
             resScrn_adButton.interactable = true;
+            canSkip = false;
             StartAdBtnAnimation();
         })
             .setDelay(delay);
@@ -569,6 +570,7 @@ public class LevelUIController : MonoBehaviour {
 
     public void SkipResultScreenAnimation () {
         if (canSkip) {
+            canSkip = false;
             resScrn_adButton.interactable = true;
             resScrn_adButtonCG.alpha = 1f;
 
@@ -622,6 +624,7 @@ public class LevelUIController : MonoBehaviour {
     }
 
     public void CallPauseMenu () {
+        if (LevelController.isGameover) return;
         LevelController.Instance.levelMusicController.PlayClickSound();
         LeanTween.pauseAll();
         Time.timeScale = 0f;

@@ -663,14 +663,6 @@ public class MenuController : MonoBehaviour
             upgradeUIObjects[i].SetUpgradePriceColor();
         }
 
-        if (GameData.ShowTutorial) 
-        {
-            UpgradeUIObjPressed(prevUgradeIdx);
-            upgradeUIObjects[prevUgradeIdx].DeactivateUpgrade();
-            canClickOnPlay = true;
-            buyButtonTutorialArrowsParenth.SetActive(false);
-        }
-
         //Animations
         if (prevUgradeIdx == 0 && GameData.GetCarUpgradeLevel(carIdx, prevUgradeIdx) == 1)
         {
@@ -697,6 +689,14 @@ public class MenuController : MonoBehaviour
         if (animateTurbo || animateWheels || animateArmore || animateGun)
         {
             animateCardown = false;
+        }
+
+        if (GameData.ShowTutorial) 
+        {
+            UpgradeUIObjPressed(prevUgradeIdx);
+            upgradeUIObjects[prevUgradeIdx].DeactivateUpgrade();
+            canClickOnPlay = true;
+            buyButtonTutorialArrowsParenth.SetActive(false);
         }
     }
 

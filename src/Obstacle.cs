@@ -85,6 +85,7 @@ public class Obstacle : MonoBehaviour
     public void ResetCrate()
     {
         destroyedCratePartsCount = 0;
+        isDestroyed = false;
 
         //Reset crate back to its original values (both Vector3 and Quaternion transform values)
         gameObject.transform.rotation = Quaternion.identity;

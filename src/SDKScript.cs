@@ -12,6 +12,7 @@ public class SDKScript : MonoBehaviour
 
         if (isHave == false)
         {
+            isHave = true;
             DontDestroyOnLoad(gameObject);
         }
 

@@ -98,7 +98,7 @@ public class ShopController : MonoBehaviour {
 
         // These amounts match the coins the Buy* methods add (350, 2500, 6000). The claim text is
         // replaced after a claim.
-        claimWindowText.text = "+ 150" + TextManager.coinTMP;
+        claimWindowText.text = "+ " + dailyBonusCoins.ToString ("N0", nfi) + TextManager.coinTMP;
         walletOfCashWindowText.text = "+ 350" + TextManager.coinTMP;
         bagOfCashWindowText.text = "+ 2500" + TextManager.coinTMP;
         loadOfCashWindowText.text = "+ 6000" + TextManager.coinTMP;
@@ -190,8 +190,8 @@ public class ShopController : MonoBehaviour {
         if (!PlayerPrefs.HasKey ("welcomeOfferStartDate")) {
             // The key is absent here, so this returns the default, which is the same time that is
             // saved below.
-            oldDateString = PlayerPrefs.GetString ("welcomeOfferStartDate", DateTime.Now.ToString ("MM/dd/yy H:mm:ss"));
-            PlayerPrefs.SetString ("welcomeOfferStartDate", DateTime.Now.ToString ("MM/dd/yy H:mm:ss"));
+            oldDateString = PlayerPrefs.GetString ("welcomeOfferStartDate", DateTime.Now.ToString ("MM/dd/yy H:mm:ss", CultureInfo.InvariantCulture));
+            PlayerPrefs.SetString ("welcomeOfferStartDate", DateTime.Now.ToString ("MM/dd/yy H:mm:ss", CultureInfo.InvariantCulture));
         } else {
             oldDateString = PlayerPrefs.GetString ("welcomeOfferStartDate");
         }
@@ -237,8 +237,8 @@ public class ShopController : MonoBehaviour {
         dailyBonusBg.sprite = bgSprites[0];
         string oldDateString;
         if (!PlayerPrefs.HasKey ("playDate")) {
-            oldDateString = PlayerPrefs.GetString ("playDate", DateTime.Now.ToString ("MM/dd/yy H:mm:ss"));
-            PlayerPrefs.SetString ("playDate", DateTime.Now.ToString ("MM/dd/yy H:mm:ss"));
+            oldDateString = PlayerPrefs.GetString ("playDate", DateTime.Now.ToString ("MM/dd/yy H:mm:ss", CultureInfo.InvariantCulture));
+            PlayerPrefs.SetString ("playDate", DateTime.Now.ToString ("MM/dd/yy H:mm:ss", CultureInfo.InvariantCulture));
         } else {
             oldDateString = PlayerPrefs.GetString ("playDate");
         }
@@ -292,7 +292,7 @@ public class ShopController : MonoBehaviour {
         dailyBonusBg.sprite = bgSprites[0];
         // playDate must be saved before TimeText starts, so the countdown restarts from a full
         // day.
-        PlayerPrefs.SetString ("playDate", DateTime.Now.ToString ("MM/dd/yy H:mm:ss"));
+        PlayerPrefs.SetString ("playDate", DateTime.Now.ToString ("MM/dd/yy H:mm:ss", CultureInfo.InvariantCulture));
         menuNotificationIcon.SetActive (false);
         shopNotificationIcon.SetActive (false);
         

@@ -122,6 +122,7 @@ public class SmallZombie : Zombie {
 
     private void OnBecameInvisible () {
         StopCoroutine (moveZombie);
+        skeletonAnimation.state.Event -= HandleEvent;
         skeletonAnimation.enabled = false;
         // A living zombie stays active off screen so it can walk again when it becomes visible.
         if (isZombieDead || ragdollApplied)

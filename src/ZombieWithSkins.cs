@@ -230,6 +230,7 @@ public class ZombieWithSkins : Zombie
     private void OnBecameInvisible()
     {
         StopCoroutine(moveZombie);
+        skeletonAnimation.state.Event -= new Spine.AnimationState.TrackEntryEventDelegate(HandleEvent);
         skeletonAnimation.enabled = false;
 
         // A live zombie stays active off screen so it can move again when it becomes visible.

@@ -18,9 +18,11 @@ public class LTDescr
     internal Action init;
     internal Action<float> apply;
     internal Action<float> onUpdate;
+    internal Action<Color> onUpdateColor;
     internal Action onComplete, onStart;
 
     public LTDescr setOnUpdate(Action<float> action) { onUpdate = action; return this; }
+    public LTDescr setOnUpdate(Action<Color> action) { onUpdateColor = action; return this; }
     public LTDescr setOnComplete(Action action) { onComplete = action; return this; }
     public LTDescr setOnStart(Action action) { onStart = action; return this; }
     public LTDescr setDelay(float seconds) { delay = seconds; return this; }
@@ -127,7 +129,9 @@ public static class LeanTween
 
     public static LTDescr value(GameObject gameObject, Color from, Color to, float time)
     {
-        return Add(gameObject, time);
+        var t = Add(gameObject, time);
+        t.apply = e => t.onUpdateColor?.Invoke(Color.Lerp(from, to, e));
+        return t;
     }
 
     public static LTDescr move(RectTransform rt, Vector2 to, float time)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -224,6 +225,26 @@ public class MenuJobTests
         Assert.False(game.Find("claimButton").GetComponent<Button>().interactable);
         Assert.Equal(TimeSpan.FromHours(24), ((NotificationParams)NotificationManager.Pending[1]).Delay);
         Assert.Equal("+ 250 <sprite=0>", game.Text("claimWindowText"));
+    }
+
+    [Fact]
+    public void J7_TheCountdownRunsWhereTheDeviceWritesDatesWithDots()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using var game = new TestGame().Seasoned(100).ToMenu();
+            game.Click("shopButton");
+            game.Wait(1);
+            game.Click("claimButton");
+            game.Wait(1);
+            Assert.Matches(@"^23:59:5\d$", game.Text("claimBtnText"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

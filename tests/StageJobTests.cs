@@ -22,7 +22,7 @@ public class StageJobTests
     public void J10_PlayOpensTheStageWithTheCarItsUpgradesAndTheDashboard()
     {
         using var game = new TestGame().Seasoned();
-        GameData.SetUpgradeLevels(0, new[] { 1, 2, 1, 2, 3, 1, 2, 3 });
+        GameData.SetUpgradeLevels(0, new[] { 1, 2, 1, 2, 3, 3, 2, 3 });
         GameData.SetBestDistance(224, 1, 1);
         game.ToMenu();
         CarController car = game.Play();
@@ -34,7 +34,7 @@ public class StageJobTests
         Assert.Equal(Table(2, 0, 1), car.armor);
         Assert.Equal((int)Table(3, 0, 2), car.gun.bullets);
         Assert.Equal(Table(4, 0, 3), car.maxFuelAmount);
-        Assert.Equal((int)Table(5, 0, 1), LevelController.obstacleWeightsCoef);
+        Assert.Equal(Table(5, 0, 3), LevelController.obstacleWeightsCoef);
         Assert.Equal(Table(6, 0, 2), car.acceleration);
         Assert.Equal(Table(7, 0, 3), car.maxSpeed);
         Assert.True(car.turbo.activeSelf && car.armors[0].activeSelf && !car.armors[1].activeSelf && car.gun.gameObject.activeSelf);
@@ -72,6 +72,24 @@ public class StageJobTests
         WaitUntil(game, () => LevelController.isGameover, 3);
         game.Wait(2);
         Assert.True(game.Active("resultScreenWindow"));
+    }
+
+    [Fact]
+    public void J11_InTheAirANoseUpCarTipsBackTowardLevel()
+    {
+        using var game = new TestGame().Seasoned();
+        game.ToMenu();
+        CarController car = game.Play();
+        game.Do("press gas");
+        game.Wait(0.1f);
+        car.transform.position = new Vector3(20, 30, 0);
+        car.transform.rotation = Quaternion.Euler(0, 0, 30);
+        game.Wait(Player.FrameTime);
+        for (float angle = 30; angle > 25; angle = car.transform.eulerAngles.z)
+        {
+            game.Wait(Player.FrameTime);
+            Assert.InRange(car.transform.eulerAngles.z, 0.1f, angle - 0.1f);
+        }
     }
 
     [Fact]
@@ -156,6 +174,7 @@ public class StageJobTests
         Assert.Equal(TextManager.stageCompletedText, game.Text("resScrn_headerText"));
         Assert.Equal("448 m", game.Text("resScrn_distanceText"));
         Assert.Equal(ui.totalCoins + " <sprite=0>", game.Text("resScrn_totalCoinsText"));
+        Assert.Equal("+" + game.Text("resScrn_averageSpeedText"), game.Text("resScrn_averageSpeedDiffText"));
         Assert.Equal(ui.totalCoins, CoinManager.coins);
         game.Click("resultAdButton");
         Assert.Equal(2 * ui.totalCoins, CoinManager.coins);
@@ -197,6 +216,21 @@ public class StageJobTests
         game.Click("garageButton");
         game.Wait(3);
         Assert.Equal("menu", game.Scene);
+    }
+
+    [Fact]
+    public void J15_APauseAsTheRunEndsLeavesTheResultScreenToCome()
+    {
+        using var game = new TestGame().Seasoned(0);
+        game.ToMenu();
+        CarController car = game.Play();
+        car.transform.position = LevelController.Instance.finishPosition.position - new Vector3(5, 0, 0);
+        game.Do("press gas");
+        WaitUntil(game, () => LevelController.isGameover, 2);
+        game.Click("pauseButton");
+        game.Wait(3);
+        Assert.Equal(1, Time.timeScale);
+        Assert.True(game.Active("resultScreenWindow"));
     }
 
     [Fact]
