@@ -15,6 +15,14 @@ public class StageJobTests
         Assert.True(done());
     }
 
+    static void DriveOverTheFinish(TestGame game)
+    {
+        CarController car = game.Play();
+        car.transform.position = LevelController.Instance.finishPosition.position - new Vector3(5, 0, 0);
+        game.Do("press gas");
+        WaitUntil(game, () => LevelController.isGameover, 2);
+    }
+
     static bool Warning(TestGame game, string text) =>
         LevelController.Instance.levelUIController.warningTexts.Any(w => w.gameObject.activeInHierarchy && w.text == text);
 
@@ -161,10 +169,7 @@ public class StageJobTests
     {
         using var game = new TestGame().Seasoned(0);
         game.ToMenu();
-        CarController car = game.Play();
-        car.transform.position = LevelController.Instance.finishPosition.position - new Vector3(5, 0, 0);
-        game.Do("press gas");
-        WaitUntil(game, () => LevelController.isGameover, 2);
+        DriveOverTheFinish(game);
         Assert.Equal(448, GameData.GetBestDistance(1, 1));
         Assert.Equal(2, GameData.ActualSectionId);
         Assert.True(GameController.isLevelUp);
@@ -223,10 +228,7 @@ public class StageJobTests
     {
         using var game = new TestGame().Seasoned(0);
         game.ToMenu();
-        CarController car = game.Play();
-        car.transform.position = LevelController.Instance.finishPosition.position - new Vector3(5, 0, 0);
-        game.Do("press gas");
-        WaitUntil(game, () => LevelController.isGameover, 2);
+        DriveOverTheFinish(game);
         game.Click("pauseButton");
         game.Wait(3);
         Assert.Equal(1, Time.timeScale);
