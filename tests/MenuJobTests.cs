@@ -9,11 +9,11 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-// J1 to J9: the splash, the menu, the garage, the map, the settings and the shop, as a player uses them.
+// The splash, the menu, the garage, the map, the settings and the shop, as a player uses them.
 public class MenuJobTests
 {
     [Fact]
-    public void J1_StartMigratesTheOldSaveShowsTheLogoAndOpensTheMenu()
+    public void StartMigratesTheOldSaveShowsTheLogoAndOpensTheMenu()
     {
         using var game = new TestGame();
         PlayerPrefs.SetInt("actualLevel", 2);
@@ -44,7 +44,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J2_LanguageButtonsRollEveryMenuTextAndTheChoiceIsKept()
+    public void LanguageButtonsRollEveryMenuTextAndTheChoiceIsKept()
     {
         using var game = new TestGame().Seasoned().ToMenu();
         int next = (TextManager.languageIdx + 1) % 7;
@@ -65,7 +65,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J3_IntroTypesLetterByLetterAndSkipClosesItForGood()
+    public void IntroTypesLetterByLetterAndSkipClosesItForGood()
     {
         using var game = new TestGame().ToMenu();
         Assert.True(game.Active("intro"));
@@ -83,7 +83,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J3_AfterTheLastStageTheRoadRunsToTheFinishTheOutroTypesThenTheGameFinishedWindow()
+    public void AfterTheLastStageTheRoadRunsToTheFinishTheOutroTypesThenTheGameFinishedWindow()
     {
         using var game = new TestGame().Seasoned();
         GameData.SetActualLevelId(4);
@@ -110,7 +110,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J4_TutorialLeadsThroughUpgradeBuyAndPlayAndTheBuyIsSaved()
+    public void TutorialLeadsThroughUpgradeBuyAndPlayAndTheBuyIsSaved()
     {
         using var game = new TestGame().ToMenu();
         game.Wait(4);
@@ -145,7 +145,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J5_MapShowsTheRoadToTheCurrentSectionAndAnimatesALevelUp()
+    public void MapShowsTheRoadToTheCurrentSectionAndAnimatesALevelUp()
     {
         using var game = new TestGame().Seasoned();
         GameData.SetActualSectionId(3);
@@ -165,7 +165,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J5_OnceTheGameIsFinishedACheckpointTapPicksItsStageAndCar()
+    public void OnceTheGameIsFinishedACheckpointTapPicksItsStageAndCar()
     {
         using var game = new TestGame().Seasoned();
         GameData.SetIfGameIsFinished(true);
@@ -182,7 +182,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J6_SettingsToggleAndKeepMusicAndSoundRateUsOpensTheStoreQuitAsksThenQuits()
+    public void SettingsToggleAndKeepMusicAndSoundRateUsOpensTheStoreQuitAsksThenQuits()
     {
         using var game = new TestGame().Seasoned().ToMenu();
         game.Click("settingsButton");
@@ -213,7 +213,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J7_DailyBonusPaysStartsA24HourCountdownAndSetsAReminder()
+    public void DailyBonusPaysStartsA24HourCountdownAndSetsAReminder()
     {
         using var game = new TestGame().Seasoned(100).ToMenu();
         game.Click("shopButton");
@@ -228,7 +228,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J7_TheCountdownRunsWhereTheDeviceWritesDatesWithDots()
+    public void TheCountdownRunsWhereTheDeviceWritesDatesWithDots()
     {
         CultureInfo culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
@@ -248,7 +248,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J8_VideosCountUpAndPayAtTheLastTheDoublerAndTheMenuAdPay()
+    public void VideosCountUpAndPayAtTheLastTheDoublerAndTheMenuAdPay()
     {
         using var game = new TestGame().Seasoned(100).ToMenu();
         game.Click("shopButton");
@@ -275,7 +275,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J8_WithNoVideoReadyTheTipSaysSoAndNothingIsPaid()
+    public void WithNoVideoReadyTheTipSaysSoAndNothingIsPaid()
     {
         using var game = new TestGame().Seasoned(100).ToMenu();
         game.Click("shopButton");
@@ -288,7 +288,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J9_WelcomeOfferCountsDownAndTheStoreAnswersUnpaid()
+    public void WelcomeOfferCountsDownAndTheStoreAnswersUnpaid()
     {
         using var game = new TestGame().Seasoned(100).ToMenu();
         game.Wait(2);
@@ -301,7 +301,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void J9_APaidWelcomeOfferAddsItsCoinsAndExpires()
+    public void APaidWelcomeOfferAddsItsCoinsAndExpires()
     {
         using var game = new TestGame().Seasoned(100).ToMenu();
         game.Wait(2);

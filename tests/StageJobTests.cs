@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J10 to J17: a stage from the play button to the result screen, as a player drives it.
+// A stage from the play button to the result screen, as a player drives it.
 public class StageJobTests
 {
     static float Table(int upgrade, int row, int level) => GameData.GetCarUpdate(0).updateData[upgrade][row, level];
@@ -27,7 +27,7 @@ public class StageJobTests
         LevelController.Instance.levelUIController.warningTexts.Any(w => w.gameObject.activeInHierarchy && w.text == text);
 
     [Fact]
-    public void J10_PlayOpensTheStageWithTheCarItsUpgradesAndTheDashboard()
+    public void PlayOpensTheStageWithTheCarItsUpgradesAndTheDashboard()
     {
         using var game = new TestGame().Seasoned();
         GameData.SetUpgradeLevels(0, new[] { 1, 2, 1, 2, 3, 3, 2, 3 });
@@ -58,7 +58,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J11_GasTurboAndFuelRunOutWithWarningsAndTooSlowLosesTheRun()
+    public void GasTurboAndFuelRunOutWithWarningsAndTooSlowLosesTheRun()
     {
         using var game = new TestGame().Seasoned();
         GameData.SetUpgradeLevels(0, new[] { 1, 0, 0, 0, 0, 0, 0, 0 });
@@ -83,7 +83,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J11_InTheAirANoseUpCarTipsBackTowardLevel()
+    public void InTheAirANoseUpCarTipsBackTowardLevel()
     {
         using var game = new TestGame().Seasoned();
         game.ToMenu();
@@ -101,7 +101,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J12_SpawnerPlacesPooledCratesAHardHitBreaksOneThatComesBackAndTheWallCollects()
+    public void SpawnerPlacesPooledCratesAHardHitBreaksOneThatComesBackAndTheWallCollects()
     {
         using var game = new TestGame().Seasoned();
         game.ToMenu();
@@ -124,7 +124,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J12_ABarrelExplodesPushesTheCarAndShakesTheCameraOrSlowsTime()
+    public void ABarrelExplodesPushesTheCarAndShakesTheCameraOrSlowsTime()
     {
         using var game = new TestGame().Seasoned();
         game.ToMenu();
@@ -145,7 +145,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J13_AZombieInViewRoarsWalksAndACarStrikeCountsAndPaysIt()
+    public void AZombieInViewRoarsWalksAndACarStrikeCountsAndPaysIt()
     {
         using var game = new TestGame().Seasoned();
         game.ToMenu();
@@ -165,7 +165,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J14_TheFinishRecordsBestsMovesOnAndTheResultScreenPaysAndDoublesByAd()
+    public void TheFinishRecordsBestsMovesOnAndTheResultScreenPaysAndDoublesByAd()
     {
         using var game = new TestGame().Seasoned(0);
         game.ToMenu();
@@ -191,7 +191,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J15_PauseStopsTheGameResumeGoesOnRestartReloadsAndGarageLeaves()
+    public void PauseStopsTheGameResumeGoesOnRestartReloadsAndGarageLeaves()
     {
         using var game = new TestGame().Seasoned();
         game.ToMenu();
@@ -224,7 +224,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J15_APauseAsTheRunEndsLeavesTheResultScreenToCome()
+    public void APauseAsTheRunEndsLeavesTheResultScreenToCome()
     {
         using var game = new TestGame().Seasoned(0);
         game.ToMenu();
@@ -236,7 +236,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J15_TheFirstTurboUpgradeShowsTheTurboTutorialOnce()
+    public void TheFirstTurboUpgradeShowsTheTurboTutorialOnce()
     {
         using var game = new TestGame().Seasoned();
         game.ToMenu();
@@ -258,7 +258,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J16_EscapeExitsTheTipHidesTheCanvasFitsAndTheCircleSpins()
+    public void EscapeExitsTheTipHidesTheCanvasFitsAndTheCircleSpins()
     {
         using var game = new TestGame().Seasoned();
         game.Start().Wait(0.1f);
@@ -286,7 +286,7 @@ public class StageJobTests
     }
 
     [Fact]
-    public void J17_ABezierPathRunsByLengthFromItsStartToItsEnd()
+    public void ABezierPathRunsByLengthFromItsStartToItsEnd()
     {
         var bezier = new LTBezier(Vector3.zero, new Vector3(1, 0, 0), new Vector3(2, 0, 0), new Vector3(3, 0, 0), 0.05f);
         Assert.Equal(Vector3.zero, bezier.point(0));
