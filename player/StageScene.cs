@@ -77,7 +77,7 @@ public static class StageScene
             .Select(o => o.transform).ToArray();
         spawner.obstacleSRs = spawner.obstacles.Select(o => o.gameObject.AddComponent<SpriteRenderer>()).ToArray();
         var barrel = Obj("barrel", null, 350, 0, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(Explosion));
-        barrel.layer = 11;
+        barrel.layer = (int)ELayers.Obstacle;
         Add<Circular>("circular", null, 200, 5);
         Fill(first);
         var texts = Object.FindObjectOfType<LevelTextController>();
@@ -100,7 +100,7 @@ public static class StageScene
     static GameObject Car(int id)
     {
         var car = EngineHost.MakePrefab(Obj("car" + (id + 1), null, 0, 0, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(CarController)));
-        car.layer = 8;
+        car.layer = (int)ELayers.Car;
         car.GetComponent<Rigidbody2D>().mass = 10;
         car.GetComponent<BoxCollider2D>().size = new Vector2(3, 1);
         var controller = car.GetComponent<CarController>();
@@ -108,7 +108,7 @@ public static class StageScene
         var wheels = Many(2, i => Obj("wheel" + i, car.transform, i * 2.4f - 1.2f, -0.6f, typeof(CircleCollider2D), typeof(Rigidbody2D), typeof(SpriteRenderer)));
         foreach (GameObject wheel in wheels)
         {
-            wheel.layer = 8;
+            wheel.layer = (int)ELayers.Car;
             wheel.GetComponent<CircleCollider2D>().radius = 0.4f;
         }
         controller.wheelColliders = wheels.Select(w => w.GetComponent<CircleCollider2D>()).ToArray();
@@ -159,7 +159,7 @@ public static class StageScene
         pooler.woodPlankOPs = Many(3, i =>
         {
             var plank = EngineHost.MakePrefab(Obj("woodPlank" + i, null, 0, 0, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(SpriteRenderer)));
-            plank.layer = 11;
+            plank.layer = (int)ELayers.Obstacle;
             plank.GetComponent<BoxCollider2D>().size = new Vector2(0.3f, 2);
             return Pool("woodPool" + i, pooler.transform, plank);
         });
@@ -181,7 +181,7 @@ public static class StageScene
     static GameObject Crate(int id)
     {
         var crate = EngineHost.MakePrefab(Obj("crate" + id, null, 0, 0, typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(Obstacle)));
-        crate.layer = 11;
+        crate.layer = (int)ELayers.Obstacle;
         var obstacle = crate.GetComponent<Obstacle>();
         obstacle.id = id;
         obstacle.obstacleParts = Many(3, i =>

@@ -277,7 +277,7 @@ public class CarController : MonoBehaviour
                 if (hits[i])
                 {
                     inContactWith++;
-                    if (Mathf.Abs(wheelRigidbodies[i].angularVelocity) > 80 && hits[i].transform.gameObject.layer != 20 && hits[i].transform.gameObject.layer != 11)
+                    if (Mathf.Abs(wheelRigidbodies[i].angularVelocity) > 80 && hits[i].transform.gameObject.layer != 20 && hits[i].transform.gameObject.layer != (int)ELayers.Obstacle)
                         wheelPSEmissionModules[i].rateOverTime = Mathf.Abs(wheelRigidbodies[i].angularVelocity / 50f);
                     else
                         wheelPSEmissionModules[i].rateOverTime = 0;

@@ -28,14 +28,14 @@ public class Explosion : MonoBehaviour
     void Start()
     {
         explosionImpuls = UnityEngine.Random.Range(4f, 7f);
-        layerMask = (1 << 8) + (1 << 11) + (1 << 17);
+        layerMask = (1 << (int)ELayers.Car) + (1 << (int)ELayers.Obstacle) + (1 << 17);
     }
 
     void OnCollisionEnter2D(Collision2D collision)
     {
         if (doExplosion)
         {
-            if (collision.relativeVelocity.magnitude > explosionImpuls || collision.gameObject.layer == 21)
+            if (collision.relativeVelocity.magnitude > explosionImpuls || collision.gameObject.layer == (int)ELayers.CarBlowArea)
             {
                 collider.enabled = false;
                 rigidBody.bodyType = RigidbodyType2D.Static;
@@ -95,7 +95,7 @@ public class Explosion : MonoBehaviour
             Rigidbody2D body = colliders[i].GetComponent<Rigidbody2D>();
             if (body != null)
             {
-                if (body.gameObject.layer == 8)
+                if (body.gameObject.layer == (int)ELayers.Car)
                 {
                     AddExplosionForce(body, force * LevelController.Instance.carController.armor, radius, upliftModifer);
                 }

@@ -6,7 +6,7 @@ public class Finish : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D collision)
     {
-        if (collision.gameObject.layer == 8 && !isFinished)
+        if (collision.gameObject.layer == (int)ELayers.Car && !isFinished)
         {
             isFinished = true;
             LevelController.Instance.SectionFinished();

@@ -6,7 +6,7 @@ public class HangingZombieTrigger : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D collision)
     {
-        if (collision.gameObject.layer == 8)
+        if (collision.gameObject.layer == (int)ELayers.Car)
         {
             hangingZombie.ApplyRagdoll();
         }

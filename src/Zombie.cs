@@ -53,7 +53,7 @@ public abstract class Zombie : MonoBehaviour
         {
             // Only the first contact point's layer is checked. The isZombieDead guard makes the
             // collider disabling run once per zombie.
-            if (collision.contacts[0].collider.gameObject.layer == 8 && !isZombieDead)
+            if (collision.contacts[0].collider.gameObject.layer == (int)ELayers.Car && !isZombieDead)
             {
                 HitZombie();
                 isZombieDead = true;
@@ -72,7 +72,7 @@ public abstract class Zombie : MonoBehaviour
                     c.enabled = false;
                 }
             }
-            else if (collision.contacts[0].collider.gameObject.layer == 21 && !isZombieDead)
+            else if (collision.contacts[0].collider.gameObject.layer == (int)ELayers.CarBlowArea && !isZombieDead)
             {
                 isZombieDead = true;
 
