@@ -298,7 +298,7 @@ public class CarController : MonoBehaviour
 
     public void SetCar()
     {
-        int armorCount = GameData.GetCarUpgradeLevel(carID, 2);
+        int armorCount = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Armor);
         for (int i = 0; i < armorCount; i++)
         {
             if (armorCount == 0)
@@ -306,7 +306,7 @@ public class CarController : MonoBehaviour
             armors[i].SetActive(true);
         }
 
-        int skinSheetIndx = GameData.GetCarUpgradeLevel(carID, 1);
+        int skinSheetIndx = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Wheel);
         for (int i = 0; i < wheelSRs.Length; i++)
         {
             if (skinSheetIndx == 0)
@@ -314,13 +314,13 @@ public class CarController : MonoBehaviour
             wheelSRs[i].sprite = wheelSprites[skinSheetIndx - 1];
         }
 
-        int turboLevel = GameData.GetCarUpgradeLevel(carID, 0);
+        int turboLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Turbo);
         if (turboLevel != 0)
         {
             turbo.SetActive(true);
         }
 
-        int gunLevel = GameData.GetCarUpgradeLevel(carID, 3);
+        int gunLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Gun);
         if (gunLevel != 0)
         {
             gun.gameObject.SetActive(true);
@@ -329,32 +329,32 @@ public class CarController : MonoBehaviour
 
         CarUpdateData carUpdate = GameData.GetCarUpdate(carID);
 
-        int engineLevel = GameData.GetCarUpgradeLevel(carID, 6);
-        acceleration = carUpdate.updateData[6][0, engineLevel];
-        fuelBurnRate = carUpdate.updateData[6][1, engineLevel];
+        int engineLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Engine);
+        acceleration = carUpdate.updateData[(int)GameData.CarUpgrades.Engine][0, engineLevel];
+        fuelBurnRate = carUpdate.updateData[(int)GameData.CarUpgrades.Engine][1, engineLevel];
 
-        int tyreLevel = GameData.GetCarUpgradeLevel(carID, 1);
-        hillAccelerationCoef = carUpdate.updateData[1][0, tyreLevel];
+        int tyreLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Wheel);
+        hillAccelerationCoef = carUpdate.updateData[(int)GameData.CarUpgrades.Wheel][0, tyreLevel];
 
-        int bulletProofLevel = GameData.GetCarUpgradeLevel(carID, 2);
-        armor = carUpdate.updateData[2][0, bulletProofLevel];
+        int bulletProofLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Armor);
+        armor = carUpdate.updateData[(int)GameData.CarUpgrades.Armor][0, bulletProofLevel];
 
-        gun.bullets = (int)carUpdate.updateData[3][0, gunLevel];
+        gun.bullets = (int)carUpdate.updateData[(int)GameData.CarUpgrades.Gun][0, gunLevel];
 
-        int liquidCapacityLevel = GameData.GetCarUpgradeLevel(carID, 4);
-        maxFuelAmount = carUpdate.updateData[4][0, liquidCapacityLevel];
+        int liquidCapacityLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Fuel);
+        maxFuelAmount = carUpdate.updateData[(int)GameData.CarUpgrades.Fuel][0, liquidCapacityLevel];
         fuelAmount = maxFuelAmount;
 
-        int armorPiecesLevel = GameData.GetCarUpgradeLevel(carID, 5);
-        LevelController.obstacleWeightsCoef = carUpdate.updateData[5][0, armorPiecesLevel];
+        int armorPiecesLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Weight);
+        LevelController.obstacleWeightsCoef = carUpdate.updateData[(int)GameData.CarUpgrades.Weight][0, armorPiecesLevel];
 
-        int frameLevel = GameData.GetCarUpgradeLevel(carID, 7);
-        maxSpeed = carUpdate.updateData[7][0, frameLevel];
+        int frameLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Transmission);
+        maxSpeed = carUpdate.updateData[(int)GameData.CarUpgrades.Transmission][0, frameLevel];
 
         // Turbo
-        turboPower = carUpdate.updateData[0][0, turboLevel];
-        maxTurboSpeed = carUpdate.updateData[0][1, turboLevel];
-        maxTurboAmount = carUpdate.updateData[0][2, turboLevel];
+        turboPower = carUpdate.updateData[(int)GameData.CarUpgrades.Turbo][0, turboLevel];
+        maxTurboSpeed = carUpdate.updateData[(int)GameData.CarUpgrades.Turbo][1, turboLevel];
+        maxTurboAmount = carUpdate.updateData[(int)GameData.CarUpgrades.Turbo][2, turboLevel];
         turboAmount = maxTurboAmount;
         if (maxTurboSpeed <= maxSpeed)
             maxTurboSpeed = maxSpeed + 10;

@@ -95,7 +95,7 @@ public class CarUIObject : MonoBehaviour
         CarDownAnimation(delay);
         LeanTween.delayedCall(animationTime / 2 + delay, () =>
         {
-            int skinSheetIndx = GameData.GetCarUpgradeLevel(carId, 1);
+            int skinSheetIndx = GameData.GetCarUpgradeLevel(carId, (int)GameData.CarUpgrades.Wheel);
             for (int i = 0; i < wheelImgs.Length; i++)
             {
                 if (skinSheetIndx == 0)
@@ -124,7 +124,7 @@ public class CarUIObject : MonoBehaviour
         turbo.gameObject.SetActive(false);
         gun.gameObject.SetActive(false);
 
-        int armorCount = GameData.GetCarUpgradeLevel(carId, 2);
+        int armorCount = GameData.GetCarUpgradeLevel(carId, (int)GameData.CarUpgrades.Armor);
         for (int i = 0; i < armorCount; i++)
         {
             if (armorCount == 0)
@@ -132,7 +132,7 @@ public class CarUIObject : MonoBehaviour
             armors[i].gameObject.SetActive(true);
         }
 
-        int skinSheetIndx = GameData.GetCarUpgradeLevel(carId, 1);
+        int skinSheetIndx = GameData.GetCarUpgradeLevel(carId, (int)GameData.CarUpgrades.Wheel);
         for (int i = 0; i < wheelImgs.Length; i++)
         {
             if (skinSheetIndx == 0)
@@ -140,13 +140,13 @@ public class CarUIObject : MonoBehaviour
             wheelImgs[i].sprite = wheelSprites[skinSheetIndx - 1];
         }
 
-        int turboLevel = GameData.GetCarUpgradeLevel(carId, 0);
+        int turboLevel = GameData.GetCarUpgradeLevel(carId, (int)GameData.CarUpgrades.Turbo);
         if (turboLevel != 0)
         {
             turbo.gameObject.SetActive(true);
         }
 
-        int gunLevel = GameData.GetCarUpgradeLevel(carId, 3);
+        int gunLevel = GameData.GetCarUpgradeLevel(carId, (int)GameData.CarUpgrades.Gun);
         if (gunLevel != 0)
         {
             gun.gameObject.SetActive(true);

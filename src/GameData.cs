@@ -219,7 +219,7 @@ public class GameData {
     }
     /// <summary>
     /// Member order is the index used by the updateLevels columns, maxUpdateLevels, updateData and
-    /// updatePrices. GetMaxWeight relies on Weight being 5.
+    /// updatePrices.
     /// </summary>
     public enum CarUpgrades {
         Turbo,
@@ -298,7 +298,7 @@ public class GameData {
     /// 6.67 to 3.33), so level 0 holds the largest.
     /// </summary>
     public static float GetMaxWeight(int carIdx) {
-        return carUpdateData[carIdx].updateData[5][0, 0];
+        return carUpdateData[carIdx].updateData[(int)CarUpgrades.Weight][0, 0];
     }
 
     /// <summary>

@@ -617,7 +617,7 @@ public class MenuController : MonoBehaviour
             {"buy_event_sectionnumber", GameData.ActualSectionId}
         });
 
-        if (actualUpgradeIdx == 0 && !PlayerPrefs.HasKey("showTurboTutorial"))
+        if (actualUpgradeIdx == (int)GameData.CarUpgrades.Turbo && !PlayerPrefs.HasKey("showTurboTutorial"))
         {
             PlayerPrefsX.SetBool("showTurboTutorial", true);
         }
@@ -664,20 +664,20 @@ public class MenuController : MonoBehaviour
         }
 
         //Animations
-        if (prevUgradeIdx == 0 && GameData.GetCarUpgradeLevel(carIdx, prevUgradeIdx) == 1)
+        if (prevUgradeIdx == (int)GameData.CarUpgrades.Turbo && GameData.GetCarUpgradeLevel(carIdx, prevUgradeIdx) == 1)
         {
             animateTurbo = true;
         }
-        else if (prevUgradeIdx == 1)
+        else if (prevUgradeIdx == (int)GameData.CarUpgrades.Wheel)
         {
             animateWheels = true;
         }
-        else if (prevUgradeIdx == 2)
+        else if (prevUgradeIdx == (int)GameData.CarUpgrades.Armor)
         {
             numberOfUpgradeBought++;
             animateArmore = true;
         }
-        else if (prevUgradeIdx == 3 && GameData.GetCarUpgradeLevel(carIdx, prevUgradeIdx) == 1)
+        else if (prevUgradeIdx == (int)GameData.CarUpgrades.Gun && GameData.GetCarUpgradeLevel(carIdx, prevUgradeIdx) == 1)
         {
             animateGun = true;
         }
@@ -904,7 +904,7 @@ public class MenuController : MonoBehaviour
         }
         if (animateArmore)
         {
-            carUIObjects[GameData.ActualCarIndex].AnimateArmor(GameData.GetCarUpgradeLevel(GameData.ActualCarIndex, 2), 
+            carUIObjects[GameData.ActualCarIndex].AnimateArmor(GameData.GetCarUpgradeLevel(GameData.ActualCarIndex, (int)GameData.CarUpgrades.Armor), 
                 numberOfUpgradeBought, delay + 0.7f);
             numberOfUpgradeBought = 0;
             animateArmore = false;
