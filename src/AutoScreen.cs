@@ -8,18 +8,18 @@ public class AutoScreen : MonoBehaviour
     {
         CanvasScaler canvasScaler = gameObject.GetComponent<CanvasScaler>();
         canvasScaler.screenMatchMode = CanvasScaler.ScreenMatchMode.MatchWidthOrHeight;
-        float tempScreen = canvasScaler.referenceResolution.x / (canvasScaler.referenceResolution.y * 1.0f);
-        float diffScreen = Screen.width / (Screen.height * 1.0f);
-        if (tempScreen > diffScreen)
+        float referenceAspect = canvasScaler.referenceResolution.x / (canvasScaler.referenceResolution.y * 1.0f);
+        float screenAspect = Screen.width / (Screen.height * 1.0f);
+        if (referenceAspect > screenAspect)
         {
             //width = height * aspect --调height
-            canvasScaler.referenceResolution = new Vector2(Screen.height * tempScreen, Screen.height);
+            canvasScaler.referenceResolution = new Vector2(Screen.height * referenceAspect, Screen.height);
             canvasScaler.matchWidthOrHeight = 1;
         }
         else
         {
             //height = width / aspect --调width
-            canvasScaler.referenceResolution = new Vector2(Screen.width, Screen.width / tempScreen);
+            canvasScaler.referenceResolution = new Vector2(Screen.width, Screen.width / referenceAspect);
             canvasScaler.matchWidthOrHeight = 0;
         }
     }

@@ -234,8 +234,8 @@ public class CarController : MonoBehaviour
         //orientate car
         if (isGrounded == false && isTurboEnabled == false && torqueDirection == 0)
         {
-            Vector3 temp = Vector3.Project(Vector3.Cross(Quaternion.AngleAxis(_rigidbody2D.angularVelocity * 57.29578f * 0.025f, Vector3.forward) * this.transform.up, Vector3.up), this.transform.forward);
-            _rigidbody2D.AddTorque(temp.z * 350 * Mathf.Sin(transform.localRotation.eulerAngles.z * Mathf.Deg2Rad));
+            Vector3 levelingAxis = Vector3.Project(Vector3.Cross(Quaternion.AngleAxis(_rigidbody2D.angularVelocity * 57.29578f * 0.025f, Vector3.forward) * this.transform.up, Vector3.up), this.transform.forward);
+            _rigidbody2D.AddTorque(levelingAxis.z * 350 * Mathf.Sin(transform.localRotation.eulerAngles.z * Mathf.Deg2Rad));
         }
     }
     private IEnumerator SlowChecker()
@@ -345,11 +345,11 @@ public class CarController : MonoBehaviour
         maxFuelAmount = carUpdate.updateData[(int)GameData.CarUpgrades.Fuel][0, liquidCapacityLevel];
         fuelAmount = maxFuelAmount;
 
-        int armorPiecesLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Weight);
-        LevelController.obstacleWeightsCoef = carUpdate.updateData[(int)GameData.CarUpgrades.Weight][0, armorPiecesLevel];
+        int weightLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Weight);
+        LevelController.obstacleWeightsCoef = carUpdate.updateData[(int)GameData.CarUpgrades.Weight][0, weightLevel];
 
-        int frameLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Transmission);
-        maxSpeed = carUpdate.updateData[(int)GameData.CarUpgrades.Transmission][0, frameLevel];
+        int transmissionLevel = GameData.GetCarUpgradeLevel(carID, (int)GameData.CarUpgrades.Transmission);
+        maxSpeed = carUpdate.updateData[(int)GameData.CarUpgrades.Transmission][0, transmissionLevel];
 
         // Turbo
         turboPower = carUpdate.updateData[(int)GameData.CarUpgrades.Turbo][0, turboLevel];

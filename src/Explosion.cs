@@ -62,7 +62,7 @@ public class Explosion : MonoBehaviour
             CameraShake.Instance.ShakeCamera();
         }
 
-        WaitAndExplode();
+        Explode();
     }
 
     void SlowMotionEffect()
@@ -85,7 +85,7 @@ public class Explosion : MonoBehaviour
             }).setDelay(1f);
     }
 
-    void WaitAndExplode()
+    void Explode()
     {
         LevelController.Instance.levelMusicController.PlayExplosionSound();
         explosionParticles.Play();

@@ -38,17 +38,17 @@ public class Gun : MonoBehaviour
     /// </summary>
     public void AnimateMuzzleFlash()
     {
-        Color muzzleFlashAdditiveColor = muzzleFlash.color;
+        Color muzzleFlashColor = muzzleFlash.color;
         LeanTween.value(muzzleFlash.gameObject, 0f, 1f, .05f).setOnUpdate((float alpha) =>
         {
-            muzzleFlashAdditiveColor.a = alpha;
-            muzzleFlash.color = muzzleFlashAdditiveColor;
+            muzzleFlashColor.a = alpha;
+            muzzleFlash.color = muzzleFlashColor;
         }).setLoopPingPong(1);
-        Color muzzleFlashColor = muzzleFlashAdditive.color;
+        Color muzzleFlashAdditiveColor = muzzleFlashAdditive.color;
         LeanTween.value(muzzleFlashAdditive.gameObject, 0f, 0.6f, .05f).setOnUpdate((float alpha) =>
         {
-            muzzleFlashColor.a = alpha;
-            muzzleFlashAdditive.color = muzzleFlashColor;
+            muzzleFlashAdditiveColor.a = alpha;
+            muzzleFlashAdditive.color = muzzleFlashAdditiveColor;
         }).setDelay(.05f).setLoopPingPong(1);
     }
 }

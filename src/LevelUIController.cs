@@ -839,14 +839,14 @@ public class LevelUIController : MonoBehaviour {
         yield return new WaitForSeconds(delay);
 
         coinToAnimateGO.SetActive(true);
-        Vector3 v3 = Vector3.zero;
+        Vector3 dropOffset = Vector3.zero;
 
         float t = 0;
         while (t < 1) {
             t += Time.deltaTime / .2f;
-            v3.y = coinAnimCurve.Evaluate(t) * -10;
+            dropOffset.y = coinAnimCurve.Evaluate(t) * -10;
             coinToAnimateGO.transform.position = Vector3.Lerp(resScrn_adCoinAnimPos.transform.position, resScrn_totalCoinAnimPos.transform.position, t);
-            coinToAnimateGO.transform.position += v3;
+            coinToAnimateGO.transform.position += dropOffset;
             yield return null;
         }
 

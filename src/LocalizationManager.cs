@@ -77,12 +77,12 @@ public class LocalizationManager {
 		TextAsset text = Resources.Load("localized_texts/text") as TextAsset;
 		Stream stream = new MemoryStream (System.Text.Encoding.UTF8.GetBytes(text.text));
 
-		XmlDocument xd = new XmlDocument();
+		XmlDocument document = new XmlDocument();
 		// With no resolver, external entities or DTDs named in the text are not fetched.
-		xd.XmlResolver = null;
-		xd.Load(stream);
+		document.XmlResolver = null;
+		document.Load(stream);
 
-		XmlNode node = xd.SelectSingleNode("stringresources").SelectSingleNode("strings");
+		XmlNode node = document.SelectSingleNode("stringresources").SelectSingleNode("strings");
 		stream.Close();
 
 		for (int i = 0; i < languages.Length; i++) {

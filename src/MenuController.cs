@@ -1059,26 +1059,26 @@ public class MenuController : MonoBehaviour
             isGameFinished = GameData.IsGameFinished;
         }
 
-        int levelIdTemp = levelId;
-        int sectionIdTemp = sectionId;
+        int prevLevelId = levelId;
+        int prevSectionId = sectionId;
 
         if (levelUp && !isGameFinished)
         {
-            levelIdTemp = levelId;
-            sectionIdTemp = sectionId;
+            prevLevelId = levelId;
+            prevSectionId = sectionId;
 
-            sectionIdTemp--;
-            if (sectionIdTemp == 0)
+            prevSectionId--;
+            if (prevSectionId == 0)
             {
-                sectionIdTemp = 3;
+                prevSectionId = 3;
 
-                if (levelIdTemp != 1)
+                if (prevLevelId != 1)
                 {
-                    levelIdTemp--;
+                    prevLevelId--;
                 }
             }
 
-            mapActualPositionText.text = "S-" + levelIdTemp + "-" + sectionIdTemp;
+            mapActualPositionText.text = "S-" + prevLevelId + "-" + prevSectionId;
         }
         else
         {
@@ -1113,11 +1113,11 @@ public class MenuController : MonoBehaviour
 
         if (levelUp && !isGameFinished)
         {
-            mapRoadLR.positionCount = (levelIdTemp - 1) * 3 + sectionIdTemp;
+            mapRoadLR.positionCount = (prevLevelId - 1) * 3 + prevSectionId;
 
             for (int i = 0; i < checkpointUIObjects.Length; i++)
             {
-                if (i < ((levelIdTemp - 1) * 3) + sectionIdTemp) 
+                if (i < ((prevLevelId - 1) * 3) + prevSectionId) 
                 {
                     checkpointUIObjects[i].SetCheckpoint();
                     mapRoadLR.SetPosition(i, checkpointUIObjects[i].transform.position);

@@ -12,7 +12,7 @@ public class Parallax : MonoBehaviour
     private int rightIndex;
     private float backgroundSize;
 
-    private Vector3 v3;
+    private Vector3 targetPosition;
 
     public void Init()
     {
@@ -30,10 +30,10 @@ public class Parallax : MonoBehaviour
 
     private void Update()
     {
-        v3 = LevelController.Instance.carController.transform.position + parallaxOffset;
-        v3.x *= parallaxSpeed.x;
-        v3.y *= parallaxSpeed.y;
-        transform.position = v3;
+        targetPosition = LevelController.Instance.carController.transform.position + parallaxOffset;
+        targetPosition.x *= parallaxSpeed.x;
+        targetPosition.y *= parallaxSpeed.y;
+        transform.position = targetPosition;
 
         if (cameraTransform.position.x < layers[leftIndex].transform.position.x + parallaxCameraOffset)
             ScrollLeft();

@@ -6,13 +6,13 @@ public class SDKScript : MonoBehaviour
     public Transform tips;
     public AudioClip[] audioClips;
     public Slider sourceslider;
-    static bool isHave = false;
+    static bool created = false;
     private void Awake()
     {
 
-        if (isHave == false)
+        if (created == false)
         {
-            isHave = true;
+            created = true;
             DontDestroyOnLoad(gameObject);
         }
 

@@ -63,12 +63,12 @@ public class SmallZombie : Zombie {
 
             // Runs after Apply, so it disables every Box and Capsule collider under this transform
             // at that point.
-            var colls = transform.GetComponentsInChildren<BoxCollider2D> ();
-            for (var i = 0; i < colls.Length; i++)
-                colls[i].enabled = false;
-            var colls1 = transform.GetComponentsInChildren<CapsuleCollider2D> ();
-            for (var i = 0; i < colls1.Length; i++)
-                colls1[i].enabled = false;
+            var boxColliders = transform.GetComponentsInChildren<BoxCollider2D> ();
+            for (var i = 0; i < boxColliders.Length; i++)
+                boxColliders[i].enabled = false;
+            var capsuleColliders = transform.GetComponentsInChildren<CapsuleCollider2D> ();
+            for (var i = 0; i < capsuleColliders.Length; i++)
+                capsuleColliders[i].enabled = false;
         }
     }
 

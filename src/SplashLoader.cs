@@ -18,7 +18,7 @@ public class SplashLoader : MonoBehaviour {
     }
 
     private void StartDallefenLogoAnimation () {
-        var inlLogoColor = dallefenLogoImg.color;
+        var logoColor = dallefenLogoImg.color;
 
         // Timeline: at 2 s the logo scales to full size over 1.5 s and fades in over 1 s. It stays
         // fully visible until 5 s, fades out by 6 s, and then the menu loads.
@@ -26,14 +26,14 @@ public class SplashLoader : MonoBehaviour {
         LeanTween.value(0f, 1f, 1f).setOnUpdate(alpha =>
         {
             // Both tweens share this copy, so only alpha changes and the RGB stays as set.
-            inlLogoColor.a = alpha;
-            dallefenLogoImg.color = inlLogoColor;
+            logoColor.a = alpha;
+            dallefenLogoImg.color = logoColor;
         }).setDelay(2f);
         
         LeanTween.value(1f, 0f, 1f).setOnUpdate(alpha =>
         {
-            inlLogoColor.a = alpha;
-            dallefenLogoImg.color = inlLogoColor;
+            logoColor.a = alpha;
+            dallefenLogoImg.color = logoColor;
         }).setOnComplete(() =>
         {
             LoadMainMenu();
