@@ -8,7 +8,7 @@ public class AutoScreen : MonoBehaviour
     {
         CanvasScaler canvasScaler = gameObject.GetComponent<CanvasScaler>();
         canvasScaler.screenMatchMode = CanvasScaler.ScreenMatchMode.MatchWidthOrHeight;
-        float referenceAspect = canvasScaler.referenceResolution.x / (canvasScaler.referenceResolution.y * 1.0f);
+        float referenceAspect = canvasScaler.referenceResolution.x / canvasScaler.referenceResolution.y;
         float screenAspect = Screen.width / (Screen.height * 1.0f);
         if (referenceAspect > screenAspect)
         {

@@ -79,7 +79,7 @@ public class BigZombie : Zombie
         state.SetAnimation(0, runAnimation, true);
         state.TimeScale = runAnimationSpeed;
         while (_rigidbody2D != null) {
-            _rigidbody2D.MovePosition(((Vector2)transform.position) - (Vector2)transform.right * runningSpeed * Time.deltaTime);
+            _rigidbody2D.MovePosition(transform.position - transform.right * runningSpeed * Time.deltaTime);
             if (transform.eulerAngles.z > 60 && transform.eulerAngles.z < 100) {
                 StopAnimation();
                 KillZombie();
@@ -95,7 +95,7 @@ public class BigZombie : Zombie
         state.SetAnimation(0, walkAnimation, true);
         state.TimeScale = walkAnimationSpeed;
         while (_rigidbody2D != null) {
-            _rigidbody2D.MovePosition(((Vector2)transform.position) - (Vector2)transform.right * walkingSpeed * Time.deltaTime);
+            _rigidbody2D.MovePosition(transform.position - transform.right * walkingSpeed * Time.deltaTime);
             if (transform.eulerAngles.z > 60 && transform.eulerAngles.z < 100) {
                 StopAnimation();
                 KillZombie();

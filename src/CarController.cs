@@ -234,7 +234,7 @@ public class CarController : MonoBehaviour
         //orientate car
         if (isGrounded == false && isTurboEnabled == false && torqueDirection == 0)
         {
-            Vector3 levelingAxis = Vector3.Project(Vector3.Cross(Quaternion.AngleAxis(_rigidbody2D.angularVelocity * 57.29578f * 0.025f, Vector3.forward) * this.transform.up, Vector3.up), this.transform.forward);
+            Vector3 levelingAxis = Vector3.Project(Vector3.Cross(Quaternion.AngleAxis(_rigidbody2D.angularVelocity * Mathf.Rad2Deg * 0.025f, Vector3.forward) * this.transform.up, Vector3.up), this.transform.forward);
             _rigidbody2D.AddTorque(levelingAxis.z * 350 * Mathf.Sin(transform.localRotation.eulerAngles.z * Mathf.Deg2Rad));
         }
     }

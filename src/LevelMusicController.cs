@@ -206,15 +206,15 @@ public class LevelMusicController : MonoBehaviour {
             int rand = Random.Range(0, 99);
             if(rand < 33)
             {
-                soundSource.PlayOneShot(crateBreak1, SoundVolume() + -0.1f);
+                soundSource.PlayOneShot(crateBreak1, SoundVolume() - 0.1f);
             }
             else if(rand < 66)
             {
-                soundSource.PlayOneShot(crateBreak2, SoundVolume() + -0.1f);
+                soundSource.PlayOneShot(crateBreak2, SoundVolume() - 0.1f);
             }
             else if(rand < 100)
             {
-                soundSource.PlayOneShot(crateBreak3, SoundVolume() + -0.1f);
+                soundSource.PlayOneShot(crateBreak3, SoundVolume() - 0.1f);
             }
         }
     }

@@ -13,9 +13,8 @@ public class ObstacleSpawner : MonoBehaviour
     {
         if (!generateByLevel)
         {
-            int i = 0;
             int correctIdx = 0;
-            for (i = 0; i < obstacleSRs.Length; i++)
+            for (int i = 0; i < obstacleSRs.Length; i++)
             {
                 int idx = Random.Range(0, createIdxs.Length);
                 correctIdx = createIdxs[idx];
@@ -24,9 +23,8 @@ public class ObstacleSpawner : MonoBehaviour
         }
         else
         {
-            int j = 0;
             int correctSpriteIdx = 0;
-            for (j = 0; j < obstacleSRs.Length; j++)
+            for (int j = 0; j < obstacleSRs.Length; j++)
             {
                 correctSpriteIdx = GetCrateSpriteIdx(GameData.ActualLevelId);
                 obstacleSRs[j].sprite = LevelObjectPooler.Instance.crateSprites[correctSpriteIdx];
