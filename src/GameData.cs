@@ -365,41 +365,41 @@ public class GameData {
     private static CarUpdateData[] carUpdateData = new CarUpdateData[] {
         // Coupe
         new CarUpdateData() {
-            updateData = new float[][,] { // [x:CarUpdate][y:Level][z:Value]
-                //TURBO [x:0][y:Level][z:Value]
+            updateData = new float[][,] { // [x:CarUpdate][y:Value][z:Level]
+                //TURBO [x:0][y:Value][z:Level]
                 new float[,] {
                     {0,    2000, 2050, 2100, 2150, 2200, 2250, 2300, 2350},
                     {0,    26,   28,   30,   32,   34,   36,   38,   40},
                     {0,    1.8f, 2.0f, 2.2f, 2.4f, 2.6f, 2.8f, 3.0f, 3.2f}
                 },
-                //WHEEL [x:1][y:Level][z:Value]
+                //WHEEL [x:1][y:Value][z:Level]
                 new float[,] {
                     {-150,-100,-50,0}
                 },
-                //ARMOR [x:2][y:Level][z:Value]
+                //ARMOR [x:2][y:Value][z:Level]
                 new float[,] {
                     {0.4f,  0.3f,   0.2f,   0.1f}
                 },
-                //GUN [x:3][y:Level][z:Value]
+                //GUN [x:3][y:Value][z:Level]
                 new float[,] {
                     {0, 6, 8, 10, 12, 14, 16, 18, 20, 22, 24}
                 },
-                //FUEL [x:4][y:Level][z:Value]
+                //FUEL [x:4][y:Value][z:Level]
                 new float[,] {
                     {7, 8, 9.1f, 10.3f, 11.6f, 13, 14.6f, 16.4f, 18.4f}
                 },
-                //WEIGHT [x:5][y:Level][z:Value]
+                //WEIGHT [x:5][y:Value][z:Level]
                 new float[,] {
                     {6.67f, 5, 4 ,3.33f}
                 },
-                //ENGINE [x:6][y:Level][z:Value]
-                //first: maxspeed
-                //second: depreciation
+                //ENGINE [x:6][y:Value][z:Level]
+                //first: acceleration
+                //second: fuel burn rate
                 new float[,] {
                     {350,  375,  400,  425,  450,  475, 500},
                     {0.45f, 0.43f, 0.41f, 0.39f, 0.37f, 0.35f, 0.33f}
                 },
-                //TRANSMISSION [x:7][y:Level][z:Value]
+                //TRANSMISSION [x:7][y:Value][z:Level]
                 new float[,] {
                     {17, 18.5f, 20, 21.5f, 23, 24.5f, 26}   
                 }
@@ -425,41 +425,41 @@ public class GameData {
         },
         // Sedan
         new CarUpdateData() {
-            updateData = new float[][,] { // [x:CarUpdate][y:Level][z:Value]
-                //TURBO [x:0][y:Level][z:Value]
+            updateData = new float[][,] { // [x:CarUpdate][y:Value][z:Level]
+                //TURBO [x:0][y:Value][z:Level]
                 new float[,] {
                     {0, 2200, 2250, 2300, 2350, 2400, 2450, 2500, 2550 },
                     {0, 30,   32,   34,   36,   38,   40,   42,   44   },
                     {0, 2.0f, 2.2f, 2.4f, 2.6f, 2.8f, 3.0f, 3.2f, 3.4f }
                 },
-                //WHEEL [x:1][y:Level][z:Value]
+                //WHEEL [x:1][y:Value][z:Level]
                 new float[,] {
                     {-300, -200, -100, 0}
                 },
-                //ARMOR [x:2][y:Level][z:Value]
+                //ARMOR [x:2][y:Value][z:Level]
                 new float[,] {
                     {0.25f, 0.2f, 0.15f, 0.1f}
                 },
-                //GUN [x:3][y:Level][z:Value]
+                //GUN [x:3][y:Value][z:Level]
                 new float[,] {
                     {0, 6, 8, 10, 12, 14, 16, 18, 20, 22, 24}
                 },
-                //FUEL [x:4][y:Level][z:Value]
+                //FUEL [x:4][y:Value][z:Level]
                 new float[,] {
                     {9, 10, 11, 12, 13, 14, 15, 16, 17}
                 },
-                //WEIGHT [x:5][y:Level][z:Value]
+                //WEIGHT [x:5][y:Value][z:Level]
                 new float[,] {
                     {3.33f, 2.86f, 2.5f, 2.22f}
                 },
-                //ENGINE [x:6][y:Level][z:Value]
-                //first: maxspeed
-                //second: depreciation
+                //ENGINE [x:6][y:Value][z:Level]
+                //first: acceleration
+                //second: fuel burn rate
                 new float[,] {
                     {500,  525, 550,  575,  600,  625,  650},
                     {0.45f, 0.43f, 0.41f, 0.39f, 0.37f, 0.35f, 0.33f}
                 },
-                //TRANSMISSION [x:7][y:Level][z:Value]
+                //TRANSMISSION [x:7][y:Value][z:Level]
                 new float[,] {
                     {24, 25, 26, 27, 28, 29, 30}
                 }
@@ -485,41 +485,41 @@ public class GameData {
         },
         // Suv
         new CarUpdateData() { 
-            updateData = new float[][,] { // [x:CarUpdate][y:Level][z:Value]
-                //TURBO [x:0][y:Level][z:Value]
+            updateData = new float[][,] { // [x:CarUpdate][y:Value][z:Level]
+                //TURBO [x:0][y:Value][z:Level]
                 new float[,] {
                     {0, 2400, 2450, 2500, 2550, 2600, 2650, 2700, 2750},
                     {0, 32,   34,   36,   38,   40,   42,   44,   46},
                     {0, 2.0f, 2.2f, 2.4f, 2.6f, 2.8f, 3.0f, 3.2f, 3.4f}
                 },
-                //WHEEL [x:1][y:Level][z:Value]
+                //WHEEL [x:1][y:Value][z:Level]
                 new float[,] {
                     {-500, -350, -200, -50}
                 },
-                //ARMOR [x:2][y:Level][z:Value]
+                //ARMOR [x:2][y:Value][z:Level]
                 new float[,] {
                     {0.25f, 0.2f, 0.15f, 0.1f}
                 },
-                //GUN [x:3][y:Level][z:Value]
+                //GUN [x:3][y:Value][z:Level]
                 new float[,] {
                     {0, 6, 8, 10, 12, 14, 16, 18, 20, 22, 24}
                 },
-                //FUEL [x:4][y:Level][z:Value]
+                //FUEL [x:4][y:Value][z:Level]
                 new float[,] {
                     {7, 8, 9, 10, 11, 12, 13, 14, 15}
                 },
-                //WEIGHT [x:5][y:Level][z:Value]
+                //WEIGHT [x:5][y:Value][z:Level]
                 new float[,] {
                     {2.0f, 1.82f, 1.67f, 1.54f}
                 },
-                //ENGINE [x:6][y:Level][z:Value]
-                //first: maxspeed
-                //second: depreciation
+                //ENGINE [x:6][y:Value][z:Level]
+                //first: acceleration
+                //second: fuel burn rate
                 new float[,] {
                     {700,  725, 750, 775, 800, 825, 850},
                     {0.45f, 0.43f, 0.41f, 0.39f, 0.37f, 0.35f, 0.33f}
                 },
-                //TRANSMISSION [x:7][y:Level][z:Value]
+                //TRANSMISSION [x:7][y:Value][z:Level]
                 new float[,] {
                     {27, 28, 29, 30, 31, 32, 33}
                 }
@@ -545,41 +545,41 @@ public class GameData {
         },
         // Truck
         new CarUpdateData() { 
-            updateData = new float[][,] { // [x:CarUpdate][y:Level][z:Value]
-                //TURBO [x:0][y:Level][z:Value]
+            updateData = new float[][,] { // [x:CarUpdate][y:Value][z:Level]
+                //TURBO [x:0][y:Value][z:Level]
                 new float[,] {
                     {0, 2600, 2650, 2700, 2750, 2800, 2850, 2900, 2950},
                     {0, 32,   34,   36,   38,   40,   42,   44,   46},
                     {0, 2.0f, 2.2f, 2.4f, 2.6f, 2.8f, 3.0f, 3.2f, 3.4f}
                 },
-                //WHEEL [x:1][y:Level][z:Value]
+                //WHEEL [x:1][y:Value][z:Level]
                 new float[,] {
                     {-500, -350, -200, -50}
                 },
-                //ARMOR [x:2][y:Level][z:Value]
+                //ARMOR [x:2][y:Value][z:Level]
                 new float[,] {
                     {0.25f, 0.2f, 0.15f, 0.1f}
                 },
-                //GUN [x:3][y:Level][z:Value]
+                //GUN [x:3][y:Value][z:Level]
                 new float[,] {
                     {0, 6, 8, 10, 12, 14, 16, 18, 20, 22, 24}
                 },
-                //FUEL [x:4][y:Level][z:Value]
+                //FUEL [x:4][y:Value][z:Level]
                 new float[,] {
                     {7, 8, 9, 10, 11, 12, 13, 14, 15}
                 },
-                //WEIGHT [x:5][y:Level][z:Value]
+                //WEIGHT [x:5][y:Value][z:Level]
                 new float[,] {
                     {1.42f, 1.33f, 1.25f, 1.18f}
                 },
-                //ENGINE [x:6][y:Level][z:Value]
-                //first: maxspeed
-                //second: depreciation
+                //ENGINE [x:6][y:Value][z:Level]
+                //first: acceleration
+                //second: fuel burn rate
                 new float[,] {
                     {700,  725, 750, 775, 800, 825, 850},
                     {0.45f, 0.43f, 0.41f, 0.39f, 0.37f, 0.35f, 0.33f}
                 },
-                //TRANSMISSION [x:7][y:Level][z:Value]
+                //TRANSMISSION [x:7][y:Value][z:Level]
                 new float[,] {
                     {26, 27, 28, 29, 30, 31, 32}
                 }

@@ -1,11 +1,11 @@
 using UnityEngine;
 using Spine.Unity.Modules;
 
+/// <summary>
+/// Explicit values keep the numbers fixed even if members are reordered.
+/// </summary>
 public enum CallBackStatus
 {
-    /// <summary>
-    /// Explicit values keep the numbers fixed even if members are reordered.
-    /// </summary>
     SUCCEED = 0,
     FAILURE = 1,
 }
